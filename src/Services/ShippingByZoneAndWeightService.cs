@@ -1,0 +1,365 @@
+/*
+ * Stores and reads the plugin's data: per-method settings through the settings service, and zones,
+ * zone-country assignments, weight ranges and rates through four repositories. The data is built
+ * up in steps: zones and their country assignments, weight ranges per shipping method, then a
+ * price for each zone and range pair through SetRate. GetRate reads all of it back in one query.
+ * That query picks visible zones matching the destination, joins their rates to the method's
+ * weight ranges, and returns the first match in zone display order.
+ */
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using LinqToDB;
+using LinqToDB.Data;
+using Nop.Data;
+using Nop.Plugin.Shipping.ByZoneAndWeight.Domain;
+using Nop.Services.Common;
+
+namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
+{
+    /// <summary>
+    /// Shipping by weight and/or subtotal and/or number of items in the cart and destination zone service
+    /// </summary>
+    public partial class ShippingByZoneAndWeightService : IShippingByZoneAndWeightService
+    {
+        #region Methods
+
+        /// <summary>
+        /// Gets the settings for the provided shipping method
+        /// </summary>
+        /// <param name="shippingMethodId">ID of the shipping method</param>
+        /// <returns>ShippingByZoneAndWeightSettings</returns>
+        public async Task<ShippingByZoneAndWeightSettings> GetSettings(int shippingMethodId)
+        {
+            // The shipping method id is passed as LoadSettingAsync's scope argument, so each
+            // method reads the values stored under its own id rather than a store's.
+            var settings = await _settingService.LoadSettingAsync<ShippingByZoneAndWeightSettings>(shippingMethodId);
+
+            return settings;
+        }
+
+        /// <summary>
+        /// Updates the general settings and saves for each shipping method the associated settings
+        /// </summary>
+        /// <param name="newSettings">The settings that should be saved</param>
+        /// <returns>ShippingByZoneAndWeightSettings</returns>
+        public async Task<ShippingByZoneAndWeightSettings> UpdateSettings(ShippingByZoneAndWeightSettings newSettings)
+        {
+            // The caller's values are written first at the default scope, before the loop below
+            // overwrites two properties on this same object.
+            await _settingService.SaveSettingAsync(newSettings);
+
+            // With no shipping methods defined the loop does nothing, and newSettings is returned
+            // exactly as it was passed in.
+            foreach (var shippingMethod in await _shippingService.GetAllShippingMethodsAsync())
+            {
+                var currentSettings = await _settingService.LoadSettingAsync<ShippingByZoneAndWeightSettings>(shippingMethod.Id);
+
+                // Copying the method's current values in means the two saves below write back what
+                // that method already had, so these two keys keep their per-method values while
+                // every other property is written only at the default scope above.
+                newSettings.MeasureWeightSystemKeyword = currentSettings.MeasureWeightSystemKeyword;
+                newSettings.LimitMethodsToCreated = currentSettings.LimitMethodsToCreated;
+
+                // Each call saves one property under the method's id; the trailing false tells the
+                // settings service not to clear its cache for these writes.
+                await _settingService.SaveSettingAsync(newSettings, settings => settings.MeasureWeightSystemKeyword, shippingMethod.Id, false);
+                await _settingService.SaveSettingAsync(newSettings, settings => settings.LimitMethodsToCreated, shippingMethod.Id, false);
+            }
+
+            // What comes back is newSettings itself, so after the loop its two copied properties
+            // hold the values of the last shipping method visited.
+            return newSettings;
+        }
+
+        /// <summary>
+        /// Gets all zones
+        /// </summary>
+        /// <param name="shippingMethodId">ID of the shipping method</param>
+        /// <returns>ICollection of ShippingByZoneAndWeightZone</returns>
+        public async Task<ICollection<ShippingByZoneAndWeightZone>> GetAllZones(int shippingMethodId)
+        {
+            // The whole zone table is read, hidden zones included and in table order; sorting by
+            // DisplayOrder and skipping hidden zones happen only in GetRate.
+            var zones = await _shippingByZoneAndWeightZoneRecordRepository.Table.ToListAsync();
+
+            return zones;
+        }
+
+        /// <summary>
+        /// Gets a zone
+        /// </summary>
+        /// <param name="zoneId">Zone identifier</param>
+        /// <returns>ShippingByZoneAndWeightZone</returns>
+        public async Task<ShippingByZoneAndWeightZone> GetZone(int zoneId)
+        {
+            return await _shippingByZoneAndWeightZoneRecordRepository.GetByIdAsync(zoneId);
+        }
+
+        /// <summary>
+        /// Inserts a zone
+        /// </summary>
+        /// <param name="zone">Zone</param>
+        public async Task InsertZone(ShippingByZoneAndWeightZone zone)
+        {
+            await _shippingByZoneAndWeightZoneRecordRepository.InsertAsync(zone);
+        }
+
+        /// <summary>
+        /// Updates the zone
+        /// </summary>
+        /// <param name="zone">Zone</param>
+        public async Task UpdateZone(ShippingByZoneAndWeightZone zone)
+        {
+            await _shippingByZoneAndWeightZoneRecordRepository.UpdateAsync(zone);
+        }
+
+        /// <summary>
+        /// Deletes a zone
+        /// </summary>
+        /// <param name="zoneId">Zone identifier</param>
+        public async Task DeleteZone(int zoneId)
+        {
+            // DeleteAsync is handed the loaded entity, so the row is fetched by id first; only the
+            // zone row is removed, and nothing here touches its country assignments or rates.
+            var zone = await _shippingByZoneAndWeightZoneRecordRepository.GetByIdAsync(zoneId);
+            await _shippingByZoneAndWeightZoneRecordRepository.DeleteAsync(zone);
+        }
+
+        /// <summary>
+        /// Gets all zones by zone identifier
+        /// </summary>
+        /// <param name="zoneId">Zone identifier</param>
+        /// <returns>ICollection of ShippingByZoneAndWeightZoneCountry</returns>
+        public async Task<ICollection<ShippingByZoneAndWeightZoneCountry>> GetZoneCountries(int zoneId)
+        {
+            // Zone holds the owning zone's id, so this returns every country and state assignment
+            // of that zone; the Select passes each record through unchanged.
+            var zoneCountries = await _shippingByZoneAndWeightCountryRecordRepository.Table
+                .Select(record => record)
+                .Where(record => record.Zone == zoneId)
+                .ToListAsync();
+
+            return zoneCountries;
+        }
+
+        /// <summary>
+        /// Adds a country to a zone
+        /// </summary>
+        /// <param name="zoneCountry">Zone assignment for provided country</param>
+        public async Task InsertZoneCountry(ShippingByZoneAndWeightZoneCountry zoneCountry)
+        {
+            await _shippingByZoneAndWeightCountryRecordRepository.InsertAsync(zoneCountry);
+        }
+
+        /// <summary>
+        /// Deletes the country` assigning
+        /// </summary>
+        /// <param name="zoneCountryId">Zone assignment identifier</param>
+        public async Task DeleteZoneCountry(int zoneCountryId)
+        {
+            // Same fetch-then-delete pattern as DeleteZone, applied to a single assignment row.
+            var zoneCountry = await _shippingByZoneAndWeightCountryRecordRepository.GetByIdAsync(zoneCountryId);
+            await _shippingByZoneAndWeightCountryRecordRepository.DeleteAsync(zoneCountry);
+        }
+
+        /// <summary>
+        /// Gets all weight ranges for the provided shipping method
+        /// </summary>
+        /// <param name="shippingMethodId">ID of the shipping method</param>
+        /// <returns>ICollection of ShippingByZoneAndWeightRange</returns>
+        public async Task<ICollection<ShippingByZoneAndWeightRange>> GetWeightRanges(int shippingMethodId)
+        {
+            // Only rows for this method with both subtotal bounds null count as weight ranges, the
+            // same filter GetRate applies, so any range listed here is one the checkout lookup can
+            // match against.
+            var weightRanges = await _shippingByZoneAndWeightRangeRecordRepository.Table
+                .Select(record => record)
+                .Where(record => record.ShippingMethodId == shippingMethodId)
+                .Where(record => record.SubTotalFrom == null && record.Subtotalto == null)
+                .ToListAsync();
+
+            // Sorting by From runs in memory after the fetch, so callers get the bands by
+            // ascending lower bound, for example 0–2, then 2–5, then 5–10.
+            return weightRanges.OrderBy(weightRange => weightRange.From).ToList();
+        }
+
+        /// <summary>
+        /// Inserts a weight range
+        /// </summary>
+        /// <param name="weightRange">Weight range</param>
+        public async Task InsertWeightRange(ShippingByZoneAndWeightRange weightRange)
+        {
+            await _shippingByZoneAndWeightRangeRecordRepository.InsertAsync(weightRange);
+        }
+
+        /// <summary>
+        /// Deletes a weight range
+        /// </summary>
+        /// <param name="weightRangeId">Weight range identifier</param>
+        public async Task DeleteWeightRange(int weightRangeId)
+        {
+            var weightRange = await _shippingByZoneAndWeightRangeRecordRepository.GetByIdAsync(weightRangeId);
+            await _shippingByZoneAndWeightRangeRecordRepository.DeleteAsync(weightRange);
+        }
+
+        /// <summary>
+        /// Gets all rates by zone identifier
+        /// </summary>
+        /// <param name="zoneId">Zone identifier</param>
+        /// <returns>ICollection of ShippingByZoneAndWeightRate</returns>
+        public async Task<ICollection<ShippingByZoneAndWeightRate>> GetRates(int zoneId)
+        {
+            // No shipping method filter applies here, so the list holds the zone's rates for the
+            // ranges of every method.
+            var rates = await _shippingByZoneAndWeightRateRecordRepository.Table
+                .Select(record => record)
+                .Where(record => record.ZoneId == zoneId)
+                .ToListAsync();
+
+            return rates;
+        }
+
+        /// <summary>
+        /// Sets the rate by zone and weight range identifier
+        /// </summary>
+        /// <param name="zoneId">Zone identifier</param>
+        /// <param name="weightRangeId">Weight range identifier</param>
+        /// <param name="rate">Rate</param>
+        public async Task SetRate(int zoneId, int weightRangeId, decimal? rate)
+        {
+            // The existing rate for this zone and range is picked in memory out of the zone's full
+            // rate list; if there were several, FirstOrDefault would take the first.
+            var previousRate = (await GetRates(zoneId))
+                .FirstOrDefault(t => t.WeightRangeId == weightRangeId);
+
+            // A value updates or creates, null removes: for zone 3 and range 7, SetRate(3, 7,
+            // 4.50m) inserts a row when none exists, a later SetRate(3, 7, 6m) changes that row to
+            // 6, and SetRate(3, 7, null) deletes it.
+            if (rate.HasValue)
+            {
+                if (previousRate != null)
+                {
+                    previousRate.Rate = rate.Value;
+
+                    await _shippingByZoneAndWeightRateRecordRepository.UpdateAsync(previousRate);
+                }
+                else
+                {
+                    var newRate = new ShippingByZoneAndWeightRate
+                    {
+                        Rate = rate.Value,
+                        ZoneId = zoneId,
+                        WeightRangeId = weightRangeId
+                    };
+
+                    await _shippingByZoneAndWeightRateRecordRepository.InsertAsync(newRate);
+                }
+            }
+            else
+            {
+                // A null rate with no existing row leaves the table unchanged.
+                if (previousRate != null) await _shippingByZoneAndWeightRateRecordRepository.DeleteAsync(previousRate);
+            }
+        }
+
+        /// <summary>
+        /// Gets the assigned rate by country, shipping method, state, zip, weight, and subtotal
+        /// </summary>
+        /// <param name="shippingMethodId">ID of the shipping method</param>
+        /// <param name="countryId">Country identifier</param>
+        /// <param name="stateProvinceId">State or province identifier</param>
+        /// <param name="zip">Zip code</param>
+        /// <param name="weight">Weight</param>
+        /// <param name="subTotal">Subtotal</param>
+        /// <param name="zone">Zone</param>
+        /// <param name="weightRange">Weight range</param>
+        /// <returns>ShippingByZoneAndWeightRate</returns>
+        public ShippingByZoneAndWeightRate GetRate(int shippingMethodId, int countryId, int? stateProvinceId, string zip,
+            decimal weight, decimal subTotal, out ShippingByZoneAndWeightZone zone, out ShippingByZoneAndWeightRange weightRange)
+        {
+            zone = null;
+            weightRange = null;
+
+            // The current BulkCopyManager is kept here and a StubbedBulkCopyManager is put in its
+            // place only while the query runs; the kept value is put back right after the query
+            // returns.
+            var imlicitBulkSettings = DataSettingsManager.BulkCopyManager;
+            DataSettingsManager.BulkCopyManager = new StubbedBulkCopyManager();
+
+            // Zones are taken in DisplayOrder, skipping those whose Hidden is true, with null
+            // counting as visible. The first where clause admits a zone that has an assignment for
+            // countryId, or one with a CountryId 0 assignment combined with a test on that same
+            // exact-country subquery; the second where clause applies the same pattern to
+            // stateProvinceId and StateProvinceId 0.
+            var rate = (from Record in _shippingByZoneAndWeightZoneRecordRepository.Table
+                       orderby Record.DisplayOrder
+                       where
+
+                       (Record.Hidden == false || Record.Hidden == null) &&
+
+                       (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                      where ZoneCountry.Zone == Record.Id
+                                      where ZoneCountry.CountryId == countryId
+                                      select ZoneCountry.Zone).FirstOrDefault() ||
+
+                       Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                     where ZoneCountry.Zone == Record.Id
+                                     where ZoneCountry.CountryId == 0
+                                     select ZoneCountry.Zone).FirstOrDefault() && (Record.Id ==
+
+                       (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                        where ZoneCountry.Zone == Record.Id
+                        where ZoneCountry.CountryId == countryId
+                        select ZoneCountry.Zone).FirstOrDefault()) == null)
+
+                       where (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                           where ZoneCountry.Zone == Record.Id
+                                           where ZoneCountry.StateProvinceId == stateProvinceId
+                                           select ZoneCountry.Zone).FirstOrDefault() ||
+
+                       Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                     where ZoneCountry.Zone == Record.Id
+                                     where ZoneCountry.StateProvinceId == 0
+                                     select ZoneCountry.Zone).FirstOrDefault() && (Record.Id ==
+
+                       (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                        where ZoneCountry.Zone == Record.Id
+                        where ZoneCountry.StateProvinceId == stateProvinceId
+                        select ZoneCountry.Zone).FirstOrDefault()) == null)
+
+                       join Record2 in _shippingByZoneAndWeightRateRecordRepository.Table on Record.Id equals Record2.ZoneId
+
+                       join Record3 in _shippingByZoneAndWeightRangeRecordRepository.Table on Record2.WeightRangeId equals Record3.Id
+
+                       where Record3.ShippingMethodId == shippingMethodId
+                       where Record3.SubTotalFrom == null && Record3.Subtotalto == null
+                       where weight >= Record3.From && weight <= Record3.To
+
+                       select new TempRecord
+                       {
+                           // Each result row pairs the zone with its rate, joined on ZoneId, and
+                           // the rate's range, joined on WeightRangeId; the range must belong to
+                           // the shipping method, have both subtotal bounds null and hold the
+                           // weight with both bounds inclusive, so with bands 0–2 and 2–5 a weight
+                           // of 2 fits both, and the ordering, by zone DisplayOrder only, decides
+                           // between zones but not between bands of one zone.
+                           Zone = Record,
+                           WeightRange = Record3,
+                           Rate = Record2
+                       }).FirstOrDefault();
+
+            DataSettingsManager.BulkCopyManager = imlicitBulkSettings;
+
+            // Joins and filters run before FirstOrDefault, so a zone early in display order with
+            // no rate for this weight is passed over for the next zone that has one; with no match
+            // at all, zone, weightRange and the returned rate are all null.
+            zone = rate?.Zone;
+            weightRange = rate?.WeightRange;
+
+            return rate?.Rate;
+        }
+
+        #endregion
+    }
+}
