@@ -49,9 +49,9 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
             var normilizedValue = $"{value} {measureWeight.Name}";
 
             // Matches on the lowercased system keyword. For the three matched keywords, the value
-            // is multiplied and paired with another keyword constant instead of the unit name; 2
-            // with the tonne keyword gives 2000 followed by the kg keyword. Any other keyword
-            // keeps the default text.
+            // is converted and paired with another keyword constant instead of the unit name; 2
+            // with the tonne keyword gives 2000 followed by the kg keyword, and 32 ounces give
+            // 2 lb. Any other keyword keeps the default text.
             switch (measureWeight.SystemKeyword.ToLowerInvariant())
             {
                 //tonne
@@ -60,7 +60,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
                     break;
                 //ounce
                 case PluginShippingByZoneAndWeightDefaults.OunceSystemKeyword:
-                    normilizedValue = $"{value * 16} {PluginShippingByZoneAndWeightDefaults.LbSystemKeyword}";
+                    normilizedValue = $"{value / 16} {PluginShippingByZoneAndWeightDefaults.LbSystemKeyword}";
                     break;
                 //grams
                 case PluginShippingByZoneAndWeightDefaults.GramsSystemKeyword:

@@ -24,7 +24,6 @@ using Nop.Services.Shipping;
 using Nop.Web.Framework;
 using Nop.Web.Framework.Controllers;
 using Nop.Web.Framework.Extensions;
-using Nop.Web.Framework.Mvc;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Nop.Web.Framework.Mvc.Filters;
@@ -370,7 +369,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpPost]
         public void DeleteZone(int zoneId)
         {
-            var zone = _ShippingByZoneAndWeightService.GetZoneById(zoneId);
+            var zone = _ShippingByZoneAndWeightService.GetZoneByIdAsync(zoneId).Result;
             if (zone != null)
                 _ShippingByZoneAndWeightService.DeleteZone(zone);
         }
@@ -567,11 +566,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpPost]
         public async Task SetRate(int zoneId, int weightRangeId, decimal? rate)
         {
-            if (!rate.HasValue)
-                //reset to default
-                await _ShippingByZoneAndWeightService.DeleteRatesAsync(zoneId: zoneId, weightRangeId: weightRangeId);
-            else
-                await _ShippingByZoneAndWeightService.AddOrUpdateZoneWeightRateAsync(zoneId, weightRangeId, rate.Value);
+            await _ShippingByZoneAndWeightService.SetRate(zoneId, weightRangeId, rate);
         }
 
         #endregion

@@ -58,5 +58,15 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Domain
         /// Saved as posted from the zone form.
         /// </summary>
         public bool ExcludeShippableItems { get; set; }
+
+        /// <summary>
+        /// Gets or sets the display order; the rate lookup tries zones in this order
+        /// </summary>
+        public int DisplayOrder { get; set; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the zone is hidden from the rate lookup; null counts as visible
+        /// </summary>
+        public bool? Hidden { get; set; }
     }
 }

@@ -1,5 +1,7 @@
 using Nop.Core;
 using Nop.Data;
+using LinqToDB.Mapping;
+using Nop.Plugin.Shipping.ByZoneAndWeight.Data;
 using System.Collections.Generic;
 
 namespace Nop.Plugin.Shipping.ByZoneAndWeight.Domain
@@ -27,6 +29,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Domain
         /// <summary>
         /// Gets or sets a list of ZIP or postcodes
         /// </summary>
+        [ValueConverter(ConverterType = typeof(ZipListConverter))]
         public List<string> Zip { get; set; }
     }
 }

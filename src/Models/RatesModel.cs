@@ -6,10 +6,9 @@ using System.Collections.Generic;
 
 namespace Nop.Plugin.Shipping.ByZoneAndWeight.Models
 {
-    public class RatesModel
+    public partial class RatesModel
     {
         public List<ZoneModel> Zones { get; set; }
-        public List<WeightRangeModel> WeightRanges { get; set; }
 
         public Dictionary<int, Dictionary<int, decimal>> Rates { get; set; }
 

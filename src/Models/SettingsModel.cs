@@ -3,7 +3,7 @@
  */
 namespace Nop.Plugin.Shipping.ByZoneAndWeight.Models
 {
-    public class SettingsModel
+    public partial class SettingsModel
     {
         public string LicenseKey { get; set; }
     }

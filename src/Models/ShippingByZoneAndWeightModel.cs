@@ -1,5 +1,5 @@
 /*
- * A record model built on BaseNopEntityModel that flattens a destination (country, state, zip), a
+ * A model built on BaseNopEntityModel that flattens a destination (country, state, zip), a
  * shipping method, a From–To range, three cost figures and a weight limit into one object. Each id
  * sits beside its display name, and select lists supply the country, state and method choices.
  */
@@ -10,10 +10,9 @@ using Nop.Web.Framework.Models;
 namespace Nop.Plugin.Shipping.ByZoneAndWeight.Models
 {
     /// <summary>
-    /// Being a record, two instances compare equal when their property values match, with the
-    /// select lists compared as references.
+    /// A class like the other models on the same base type, so two instances compare as references.
     /// </summary>
-    public record ShippingByZoneAndWeightModel : BaseNopEntityModel
+    public class ShippingByZoneAndWeightModel : BaseNopEntityModel
     {
         #region Properties
 

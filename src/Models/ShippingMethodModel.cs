@@ -8,10 +8,8 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 
 namespace Nop.Plugin.Shipping.ByZoneAndWeight.Models
 {
-    public class ShippingMethodModel
+    public partial class ShippingMethodModel
     {
-        public int ShippingMethodId { get; set; }
-
         public string ShippingMethodName { get; set; }
 
         public string Measure { get; set; }

@@ -1,8 +1,10 @@
 /*
  * Declares the storage and lookup operations behind zone-and-weight shipping. Settings, zones and
  * weight ranges are fetched by shipping method id, while zone countries and rates are fetched by
- * zone id. Apart from GetRate, every member is asynchronous.
+ * zone id. Apart from GetRate and PrepareNullableTextBoxes, every member is asynchronous.
  */
+using Nop.Core.Domain.Directory;
+using Nop.Core.Domain.Shipping;
 using Nop.Plugin.Shipping.ByZoneAndWeight.Domain;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -14,21 +16,27 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         Task<ShippingByZoneAndWeightSettings> GetSettings(int shippingMethodId);
         Task<ShippingByZoneAndWeightSettings> UpdateSettings(ShippingByZoneAndWeightSettings newSettings);
 
-        Task<ICollection<ShippingByZoneAndWeightZone>> GetAllZones(int shippingMethodId);
-        Task<ShippingByZoneAndWeightZone> GetZone(int zoneId);
-        Task InsertZone(ShippingByZoneAndWeightZone zone);
-        Task UpdateZone(ShippingByZoneAndWeightZone zone);
-        Task DeleteZone(int zoneId);
+        Task<IList<ShippingMethod>> GetAllShippingMethodsAsync(int? filterByCountryId);
+        Task<MeasureWeight> GetMeasureWeightByIdAsync();
+        NullableNumberBox PrepareNullableTextBoxes(Currency currency, decimal? smallestAllowedZero = null);
 
-        Task<ICollection<ShippingByZoneAndWeightZoneCountry>> GetZoneCountries(int zoneId);
-        Task InsertZoneCountry(ShippingByZoneAndWeightZoneCountry zoneCountry);
-        Task DeleteZoneCountry(int zoneCountryId);
+        Task<ICollection<ShippingByZoneAndWeightZone>> GetZonesAsync(int shippingMethodId);
+        Task<ShippingByZoneAndWeightZone> GetZoneByIdAsync(int zoneId);
+        Task InsertZoneAsync(ShippingByZoneAndWeightZone zone);
+        Task UpdateZoneAsync(ShippingByZoneAndWeightZone zone);
+        Task DeleteZone(ShippingByZoneAndWeightZone zone);
 
-        Task<ICollection<ShippingByZoneAndWeightRange>> GetWeightRanges(int shippingMethodId);
-        Task InsertWeightRange(ShippingByZoneAndWeightRange weightRange);
-        Task DeleteWeightRange(int weightRangeId);
+        Task<ICollection<ShippingByZoneAndWeightZoneCountry>> GetZoneCountriesByZoneIdAsync(int zoneId);
+        Task<ShippingByZoneAndWeightZoneCountry> GetZoneCountryByIdAsync(int zoneCountryId);
+        Task InsertZoneCountryAsync(ShippingByZoneAndWeightZoneCountry zoneCountry);
+        Task DeleteZoneCountryAsync(ShippingByZoneAndWeightZoneCountry zoneCountry);
 
-        Task<ICollection<ShippingByZoneAndWeightRate>> GetRates(int zoneId);
+        Task<ICollection<ShippingByZoneAndWeightRange>> GetWeightRangesAsync(int shippingMethodId);
+        Task<ShippingByZoneAndWeightRange> GetWeightRangeByIdAsync(int weightRangeId);
+        Task InsertWeightRangeAsync(ShippingByZoneAndWeightRange weightRange);
+        Task DeleteWeightRangeAsync(ShippingByZoneAndWeightRange weightRange);
+
+        Task<ICollection<ShippingByZoneAndWeightRate>> GetRatesAsync(int zoneId, int? weightRangeId = null);
         /// <summary>
         /// Addresses a rate by a zone id and a weight range id together, and the rate value passed
         /// in is nullable.

@@ -13,7 +13,11 @@ using LinqToDB;
 using LinqToDB.Data;
 using Nop.Data;
 using Nop.Plugin.Shipping.ByZoneAndWeight.Domain;
-using Nop.Services.Common;
+using Nop.Core.Domain.Directory;
+using Nop.Core.Domain.Shipping;
+using Nop.Services.Configuration;
+using Nop.Services.Directory;
+using Nop.Services.Shipping;
 
 namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
 {
@@ -22,7 +26,76 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
     /// </summary>
     public partial class ShippingByZoneAndWeightService : IShippingByZoneAndWeightService
     {
+        #region Fields
+
+        private readonly ISettingService _settingService;
+        private readonly IShippingService _shippingService;
+        private readonly IMeasureService _measureService;
+        private readonly IRepository<ShippingByZoneAndWeightZone> _shippingByZoneAndWeightZoneRecordRepository;
+        private readonly IRepository<ShippingByZoneAndWeightZoneCountry> _shippingByZoneAndWeightCountryRecordRepository;
+        private readonly IRepository<ShippingByZoneAndWeightRange> _shippingByZoneAndWeightRangeRecordRepository;
+        private readonly IRepository<ShippingByZoneAndWeightRate> _shippingByZoneAndWeightRateRecordRepository;
+
+        #endregion
+
+        #region Ctor
+
+        public ShippingByZoneAndWeightService(ISettingService settingService,
+            IShippingService shippingService,
+            IMeasureService measureService,
+            IRepository<ShippingByZoneAndWeightZone> shippingByZoneAndWeightZoneRecordRepository,
+            IRepository<ShippingByZoneAndWeightZoneCountry> shippingByZoneAndWeightCountryRecordRepository,
+            IRepository<ShippingByZoneAndWeightRange> shippingByZoneAndWeightRangeRecordRepository,
+            IRepository<ShippingByZoneAndWeightRate> shippingByZoneAndWeightRateRecordRepository)
+        {
+            _settingService = settingService;
+            _shippingService = shippingService;
+            _measureService = measureService;
+            _shippingByZoneAndWeightZoneRecordRepository = shippingByZoneAndWeightZoneRecordRepository;
+            _shippingByZoneAndWeightCountryRecordRepository = shippingByZoneAndWeightCountryRecordRepository;
+            _shippingByZoneAndWeightRangeRecordRepository = shippingByZoneAndWeightRangeRecordRepository;
+            _shippingByZoneAndWeightRateRecordRepository = shippingByZoneAndWeightRateRecordRepository;
+        }
+
+        #endregion
+
         #region Methods
+
+        /// <summary>
+        /// Gets the store's shipping methods
+        /// </summary>
+        /// <param name="filterByCountryId">Country identifier to filter by, or null for all</param>
+        /// <returns>List of shipping methods</returns>
+        public async Task<IList<ShippingMethod>> GetAllShippingMethodsAsync(int? filterByCountryId)
+        {
+            return await _shippingService.GetAllShippingMethodsAsync(filterByCountryId);
+        }
+
+        /// <summary>
+        /// Gets the primary weight unit of the general settings
+        /// </summary>
+        /// <returns>MeasureWeight, or null when none is set</returns>
+        public async Task<MeasureWeight> GetMeasureWeightByIdAsync()
+        {
+            var settings = await _settingService.LoadSettingAsync<ShippingByZoneAndWeightSettings>();
+
+            return await _measureService.GetMeasureWeightByIdAsync(settings.PrimaryWeightId);
+        }
+
+        /// <summary>
+        /// Prepares the input settings of a number box that may be left empty
+        /// </summary>
+        /// <param name="currency">Currency of the box</param>
+        /// <param name="smallestAllowedZero">Smallest value allowed, or null for no limit</param>
+        /// <returns>NullableNumberBox</returns>
+        public NullableNumberBox PrepareNullableTextBoxes(Currency currency, decimal? smallestAllowedZero = null)
+        {
+            return new NullableNumberBox
+            {
+                CurrencyCode = currency?.CurrencyCode,
+                SmallestAllowed = smallestAllowedZero
+            };
+        }
 
         /// <summary>
         /// Gets the settings for the provided shipping method
@@ -77,11 +150,13 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// </summary>
         /// <param name="shippingMethodId">ID of the shipping method</param>
         /// <returns>ICollection of ShippingByZoneAndWeightZone</returns>
-        public async Task<ICollection<ShippingByZoneAndWeightZone>> GetAllZones(int shippingMethodId)
+        public async Task<ICollection<ShippingByZoneAndWeightZone>> GetZonesAsync(int shippingMethodId)
         {
-            // The whole zone table is read, hidden zones included and in table order; sorting by
-            // DisplayOrder and skipping hidden zones happen only in GetRate.
-            var zones = await _shippingByZoneAndWeightZoneRecordRepository.Table.ToListAsync();
+            // The zones of this shipping method are read, hidden zones included and in table
+            // order; sorting by DisplayOrder and skipping hidden zones happen only in GetRate.
+            var zones = await _shippingByZoneAndWeightZoneRecordRepository.Table
+                .Where(record => record.ShippingMethodId == shippingMethodId)
+                .ToListAsync();
 
             return zones;
         }
@@ -91,7 +166,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// </summary>
         /// <param name="zoneId">Zone identifier</param>
         /// <returns>ShippingByZoneAndWeightZone</returns>
-        public async Task<ShippingByZoneAndWeightZone> GetZone(int zoneId)
+        public async Task<ShippingByZoneAndWeightZone> GetZoneByIdAsync(int zoneId)
         {
             return await _shippingByZoneAndWeightZoneRecordRepository.GetByIdAsync(zoneId);
         }
@@ -100,7 +175,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// Inserts a zone
         /// </summary>
         /// <param name="zone">Zone</param>
-        public async Task InsertZone(ShippingByZoneAndWeightZone zone)
+        public async Task InsertZoneAsync(ShippingByZoneAndWeightZone zone)
         {
             await _shippingByZoneAndWeightZoneRecordRepository.InsertAsync(zone);
         }
@@ -109,7 +184,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// Updates the zone
         /// </summary>
         /// <param name="zone">Zone</param>
-        public async Task UpdateZone(ShippingByZoneAndWeightZone zone)
+        public async Task UpdateZoneAsync(ShippingByZoneAndWeightZone zone)
         {
             await _shippingByZoneAndWeightZoneRecordRepository.UpdateAsync(zone);
         }
@@ -117,12 +192,11 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// <summary>
         /// Deletes a zone
         /// </summary>
-        /// <param name="zoneId">Zone identifier</param>
-        public async Task DeleteZone(int zoneId)
+        /// <param name="zone">Zone</param>
+        public async Task DeleteZone(ShippingByZoneAndWeightZone zone)
         {
-            // DeleteAsync is handed the loaded entity, so the row is fetched by id first; only the
-            // zone row is removed, and nothing here touches its country assignments or rates.
-            var zone = await _shippingByZoneAndWeightZoneRecordRepository.GetByIdAsync(zoneId);
+            // Only the zone row is removed, and nothing here touches its country assignments or
+            // rates.
             await _shippingByZoneAndWeightZoneRecordRepository.DeleteAsync(zone);
         }
 
@@ -131,13 +205,13 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// </summary>
         /// <param name="zoneId">Zone identifier</param>
         /// <returns>ICollection of ShippingByZoneAndWeightZoneCountry</returns>
-        public async Task<ICollection<ShippingByZoneAndWeightZoneCountry>> GetZoneCountries(int zoneId)
+        public async Task<ICollection<ShippingByZoneAndWeightZoneCountry>> GetZoneCountriesByZoneIdAsync(int zoneId)
         {
-            // Zone holds the owning zone's id, so this returns every country and state assignment
+            // ZoneId holds the owning zone's id, so this returns every country and state assignment
             // of that zone; the Select passes each record through unchanged.
             var zoneCountries = await _shippingByZoneAndWeightCountryRecordRepository.Table
                 .Select(record => record)
-                .Where(record => record.Zone == zoneId)
+                .Where(record => record.ZoneId == zoneId)
                 .ToListAsync();
 
             return zoneCountries;
@@ -147,7 +221,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// Adds a country to a zone
         /// </summary>
         /// <param name="zoneCountry">Zone assignment for provided country</param>
-        public async Task InsertZoneCountry(ShippingByZoneAndWeightZoneCountry zoneCountry)
+        public async Task InsertZoneCountryAsync(ShippingByZoneAndWeightZoneCountry zoneCountry)
         {
             await _shippingByZoneAndWeightCountryRecordRepository.InsertAsync(zoneCountry);
         }
@@ -155,11 +229,9 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// <summary>
         /// Deletes the country` assigning
         /// </summary>
-        /// <param name="zoneCountryId">Zone assignment identifier</param>
-        public async Task DeleteZoneCountry(int zoneCountryId)
+        /// <param name="zoneCountry">Zone assignment</param>
+        public async Task DeleteZoneCountryAsync(ShippingByZoneAndWeightZoneCountry zoneCountry)
         {
-            // Same fetch-then-delete pattern as DeleteZone, applied to a single assignment row.
-            var zoneCountry = await _shippingByZoneAndWeightCountryRecordRepository.GetByIdAsync(zoneCountryId);
             await _shippingByZoneAndWeightCountryRecordRepository.DeleteAsync(zoneCountry);
         }
 
@@ -168,7 +240,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// </summary>
         /// <param name="shippingMethodId">ID of the shipping method</param>
         /// <returns>ICollection of ShippingByZoneAndWeightRange</returns>
-        public async Task<ICollection<ShippingByZoneAndWeightRange>> GetWeightRanges(int shippingMethodId)
+        public async Task<ICollection<ShippingByZoneAndWeightRange>> GetWeightRangesAsync(int shippingMethodId)
         {
             // Only rows for this method with both subtotal bounds null count as weight ranges, the
             // same filter GetRate applies, so any range listed here is one the checkout lookup can
@@ -188,33 +260,81 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         /// Inserts a weight range
         /// </summary>
         /// <param name="weightRange">Weight range</param>
-        public async Task InsertWeightRange(ShippingByZoneAndWeightRange weightRange)
+        public async Task InsertWeightRangeAsync(ShippingByZoneAndWeightRange weightRange)
         {
             await _shippingByZoneAndWeightRangeRecordRepository.InsertAsync(weightRange);
+            await UpdateLowerLimitsAsync(weightRange.ShippingMethodId);
         }
 
         /// <summary>
         /// Deletes a weight range
         /// </summary>
-        /// <param name="weightRangeId">Weight range identifier</param>
-        public async Task DeleteWeightRange(int weightRangeId)
+        /// <param name="weightRange">Weight range</param>
+        public async Task DeleteWeightRangeAsync(ShippingByZoneAndWeightRange weightRange)
         {
-            var weightRange = await _shippingByZoneAndWeightRangeRecordRepository.GetByIdAsync(weightRangeId);
             await _shippingByZoneAndWeightRangeRecordRepository.DeleteAsync(weightRange);
+            await UpdateLowerLimitsAsync(weightRange.ShippingMethodId);
         }
 
         /// <summary>
-        /// Gets all rates by zone identifier
+        /// Sets each weight range's From to the higher limit of the method's range below it, so
+        /// ranges up to 2, 5 and 10 make the bands 0–2, 2–5 and 5–10
+        /// </summary>
+        /// <param name="shippingMethodId">ID of the shipping method</param>
+        private async Task UpdateLowerLimitsAsync(int shippingMethodId)
+        {
+            var weightRanges = await _shippingByZoneAndWeightRangeRecordRepository.Table
+                .Where(record => record.ShippingMethodId == shippingMethodId)
+                .OrderBy(record => record.HigherLimit)
+                .ToListAsync();
+
+            var from = decimal.Zero;
+            foreach (var weightRange in weightRanges)
+            {
+                if (weightRange.From != from)
+                {
+                    weightRange.From = from;
+                    await _shippingByZoneAndWeightRangeRecordRepository.UpdateAsync(weightRange);
+                }
+
+                from = weightRange.HigherLimit;
+            }
+        }
+
+        /// <summary>
+        /// Gets a zone assignment
+        /// </summary>
+        /// <param name="zoneCountryId">Zone assignment identifier</param>
+        /// <returns>ShippingByZoneAndWeightZoneCountry</returns>
+        public async Task<ShippingByZoneAndWeightZoneCountry> GetZoneCountryByIdAsync(int zoneCountryId)
+        {
+            return await _shippingByZoneAndWeightCountryRecordRepository.GetByIdAsync(zoneCountryId);
+        }
+
+        /// <summary>
+        /// Gets a weight range
+        /// </summary>
+        /// <param name="weightRangeId">Weight range identifier</param>
+        /// <returns>ShippingByZoneAndWeightRange</returns>
+        public async Task<ShippingByZoneAndWeightRange> GetWeightRangeByIdAsync(int weightRangeId)
+        {
+            return await _shippingByZoneAndWeightRangeRecordRepository.GetByIdAsync(weightRangeId);
+        }
+
+        /// <summary>
+        /// Gets all rates by zone identifier, and by weight range identifier when one is given
         /// </summary>
         /// <param name="zoneId">Zone identifier</param>
+        /// <param name="weightRangeId">Weight range identifier, or null for every range</param>
         /// <returns>ICollection of ShippingByZoneAndWeightRate</returns>
-        public async Task<ICollection<ShippingByZoneAndWeightRate>> GetRates(int zoneId)
+        public async Task<ICollection<ShippingByZoneAndWeightRate>> GetRatesAsync(int zoneId, int? weightRangeId = null)
         {
-            // No shipping method filter applies here, so the list holds the zone's rates for the
-            // ranges of every method.
+            // No shipping method filter applies here, so without a weight range the list holds
+            // the zone's rates for the ranges of every method.
             var rates = await _shippingByZoneAndWeightRateRecordRepository.Table
                 .Select(record => record)
                 .Where(record => record.ZoneId == zoneId)
+                .Where(record => weightRangeId == null || record.WeightRangeId == weightRangeId)
                 .ToListAsync();
 
             return rates;
@@ -230,7 +350,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         {
             // The existing rate for this zone and range is picked in memory out of the zone's full
             // rate list; if there were several, FirstOrDefault would take the first.
-            var previousRate = (await GetRates(zoneId))
+            var previousRate = (await GetRatesAsync(zoneId))
                 .FirstOrDefault(t => t.WeightRangeId == weightRangeId);
 
             // A value updates or creates, null removes: for zone 3 and range 7, SetRate(3, 7,
@@ -240,7 +360,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
             {
                 if (previousRate != null)
                 {
-                    previousRate.Rate = rate.Value;
+                    previousRate.RateAmount = rate.Value;
 
                     await _shippingByZoneAndWeightRateRecordRepository.UpdateAsync(previousRate);
                 }
@@ -248,7 +368,8 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
                 {
                     var newRate = new ShippingByZoneAndWeightRate
                     {
-                        Rate = rate.Value,
+                        RateAmount = rate.Value,
+                        IsRateAmountSet = true,
                         ZoneId = zoneId,
                         WeightRangeId = weightRangeId
                     };
@@ -289,9 +410,9 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
 
             // Zones are taken in DisplayOrder, skipping those whose Hidden is true, with null
             // counting as visible. The first where clause admits a zone that has an assignment for
-            // countryId, or one with a CountryId 0 assignment combined with a test on that same
-            // exact-country subquery; the second where clause applies the same pattern to
-            // stateProvinceId and StateProvinceId 0.
+            // countryId, or one with a CountryId 0 assignment and no assignment for countryId; the
+            // second where clause applies the same pattern to stateProvinceId and StateProvinceId
+            // 0, so an assignment with state 0 covers every state.
             var rate = (from Record in _shippingByZoneAndWeightZoneRecordRepository.Table
                        orderby Record.DisplayOrder
                        where
@@ -299,34 +420,34 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
                        (Record.Hidden == false || Record.Hidden == null) &&
 
                        (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                      where ZoneCountry.Zone == Record.Id
+                                      where ZoneCountry.ZoneId == Record.Id
                                       where ZoneCountry.CountryId == countryId
-                                      select ZoneCountry.Zone).FirstOrDefault() ||
+                                      select ZoneCountry.ZoneId).FirstOrDefault() ||
 
                        Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                     where ZoneCountry.Zone == Record.Id
+                                     where ZoneCountry.ZoneId == Record.Id
                                      where ZoneCountry.CountryId == 0
-                                     select ZoneCountry.Zone).FirstOrDefault() && (Record.Id ==
+                                     select ZoneCountry.ZoneId).FirstOrDefault() && !(
 
-                       (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                        where ZoneCountry.Zone == Record.Id
+                       from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                        where ZoneCountry.ZoneId == Record.Id
                         where ZoneCountry.CountryId == countryId
-                        select ZoneCountry.Zone).FirstOrDefault()) == null)
+                        select ZoneCountry.ZoneId).Any())
 
                        where (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                           where ZoneCountry.Zone == Record.Id
+                                           where ZoneCountry.ZoneId == Record.Id
                                            where ZoneCountry.StateProvinceId == stateProvinceId
-                                           select ZoneCountry.Zone).FirstOrDefault() ||
+                                           select ZoneCountry.ZoneId).FirstOrDefault() ||
 
                        Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                     where ZoneCountry.Zone == Record.Id
+                                     where ZoneCountry.ZoneId == Record.Id
                                      where ZoneCountry.StateProvinceId == 0
-                                     select ZoneCountry.Zone).FirstOrDefault() && (Record.Id ==
+                                     select ZoneCountry.ZoneId).FirstOrDefault() && !(
 
-                       (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                        where ZoneCountry.Zone == Record.Id
+                       from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                        where ZoneCountry.ZoneId == Record.Id
                         where ZoneCountry.StateProvinceId == stateProvinceId
-                        select ZoneCountry.Zone).FirstOrDefault()) == null)
+                        select ZoneCountry.ZoneId).Any())
 
                        join Record2 in _shippingByZoneAndWeightRateRecordRepository.Table on Record.Id equals Record2.ZoneId
 
@@ -334,7 +455,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
 
                        where Record3.ShippingMethodId == shippingMethodId
                        where Record3.SubTotalFrom == null && Record3.Subtotalto == null
-                       where weight >= Record3.From && weight <= Record3.To
+                       where weight >= Record3.From && weight <= Record3.HigherLimit
 
                        select new TempRecord
                        {
@@ -358,6 +479,20 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
             weightRange = rate?.WeightRange;
 
             return rate?.Rate;
+        }
+
+        #endregion
+
+        #region Nested classes
+
+        /// <summary>
+        /// One result row of the rate lookup: a zone, its weight range and its rate
+        /// </summary>
+        public class TempRecord
+        {
+            public ShippingByZoneAndWeightZone Zone { get; set; }
+            public ShippingByZoneAndWeightRange WeightRange { get; set; }
+            public ShippingByZoneAndWeightRate Rate { get; set; }
         }
 
         #endregion
