@@ -29,7 +29,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Domain
         /// <summary>
         /// Gets or sets a list of ZIP or postcodes
         /// </summary>
-        [ValueConverter(ConverterType = typeof(ZipListConverter))]
+        [Column, ValueConverter(ConverterType = typeof(ZipListConverter))]
         public List<string> Zip { get; set; }
     }
 }
