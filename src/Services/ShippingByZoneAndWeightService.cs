@@ -35,6 +35,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         private readonly IRepository<ShippingByZoneAndWeightZoneCountry> _shippingByZoneAndWeightCountryRecordRepository;
         private readonly IRepository<ShippingByZoneAndWeightRange> _shippingByZoneAndWeightRangeRecordRepository;
         private readonly IRepository<ShippingByZoneAndWeightRate> _shippingByZoneAndWeightRateRecordRepository;
+        private static readonly object _bulkCopyManagerLock = new object();
 
         #endregion
 
@@ -403,74 +404,82 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
             weightRange = null;
 
             // The current BulkCopyManager is kept here and a StubbedBulkCopyManager is put in its
-            // place only while the query runs; the kept value is put back right after the query
-            // returns.
-            var imlicitBulkSettings = DataSettingsManager.BulkCopyManager;
-            DataSettingsManager.BulkCopyManager = new StubbedBulkCopyManager();
+            // place only while the query runs; one lookup at a time swaps it, and the kept value
+            // is put back when the query returns or throws.
+            TempRecord rate;
+            lock (_bulkCopyManagerLock)
+            {
+                var imlicitBulkSettings = DataSettingsManager.BulkCopyManager;
+                DataSettingsManager.BulkCopyManager = new StubbedBulkCopyManager();
+                try
+                {
+                    // Zones are taken in DisplayOrder, skipping those whose Hidden is true, with null
+                    // counting as visible. The first where clause admits a zone that has an assignment for
+                    // countryId, or one with a CountryId 0 assignment and no assignment for countryId; the
+                    // second where clause applies the same pattern to stateProvinceId and StateProvinceId
+                    // 0, so an assignment with state 0 covers every state.
+                        rate = (from Record in _shippingByZoneAndWeightZoneRecordRepository.Table
+                               orderby Record.DisplayOrder
+                               where
 
-            // Zones are taken in DisplayOrder, skipping those whose Hidden is true, with null
-            // counting as visible. The first where clause admits a zone that has an assignment for
-            // countryId, or one with a CountryId 0 assignment and no assignment for countryId; the
-            // second where clause applies the same pattern to stateProvinceId and StateProvinceId
-            // 0, so an assignment with state 0 covers every state.
-            var rate = (from Record in _shippingByZoneAndWeightZoneRecordRepository.Table
-                       orderby Record.DisplayOrder
-                       where
+                               (Record.Hidden == false || Record.Hidden == null) &&
 
-                       (Record.Hidden == false || Record.Hidden == null) &&
+                               (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                              where ZoneCountry.ZoneId == Record.Id
+                                              where ZoneCountry.CountryId == countryId
+                                              select ZoneCountry.ZoneId).FirstOrDefault() ||
 
-                       (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                      where ZoneCountry.ZoneId == Record.Id
-                                      where ZoneCountry.CountryId == countryId
-                                      select ZoneCountry.ZoneId).FirstOrDefault() ||
+                               Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                             where ZoneCountry.ZoneId == Record.Id
+                                             where ZoneCountry.CountryId == 0
+                                             select ZoneCountry.ZoneId).FirstOrDefault() && !(
 
-                       Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                     where ZoneCountry.ZoneId == Record.Id
-                                     where ZoneCountry.CountryId == 0
-                                     select ZoneCountry.ZoneId).FirstOrDefault() && !(
+                               from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                where ZoneCountry.ZoneId == Record.Id
+                                where ZoneCountry.CountryId == countryId
+                                select ZoneCountry.ZoneId).Any())
 
-                       from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                        where ZoneCountry.ZoneId == Record.Id
-                        where ZoneCountry.CountryId == countryId
-                        select ZoneCountry.ZoneId).Any())
+                               where (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                                   where ZoneCountry.ZoneId == Record.Id
+                                                   where ZoneCountry.StateProvinceId == stateProvinceId
+                                                   select ZoneCountry.ZoneId).FirstOrDefault() ||
 
-                       where (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                           where ZoneCountry.ZoneId == Record.Id
-                                           where ZoneCountry.StateProvinceId == stateProvinceId
-                                           select ZoneCountry.ZoneId).FirstOrDefault() ||
+                               Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                             where ZoneCountry.ZoneId == Record.Id
+                                             where ZoneCountry.StateProvinceId == 0
+                                             select ZoneCountry.ZoneId).FirstOrDefault() && !(
 
-                       Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                     where ZoneCountry.ZoneId == Record.Id
-                                     where ZoneCountry.StateProvinceId == 0
-                                     select ZoneCountry.ZoneId).FirstOrDefault() && !(
+                               from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                where ZoneCountry.ZoneId == Record.Id
+                                where ZoneCountry.StateProvinceId == stateProvinceId
+                                select ZoneCountry.ZoneId).Any())
 
-                       from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                        where ZoneCountry.ZoneId == Record.Id
-                        where ZoneCountry.StateProvinceId == stateProvinceId
-                        select ZoneCountry.ZoneId).Any())
+                               join Record2 in _shippingByZoneAndWeightRateRecordRepository.Table on Record.Id equals Record2.ZoneId
 
-                       join Record2 in _shippingByZoneAndWeightRateRecordRepository.Table on Record.Id equals Record2.ZoneId
+                               join Record3 in _shippingByZoneAndWeightRangeRecordRepository.Table on Record2.WeightRangeId equals Record3.Id
 
-                       join Record3 in _shippingByZoneAndWeightRangeRecordRepository.Table on Record2.WeightRangeId equals Record3.Id
+                               where Record3.ShippingMethodId == shippingMethodId
+                               where Record3.SubTotalFrom == null && Record3.Subtotalto == null
+                               where weight >= Record3.From && weight <= Record3.HigherLimit
 
-                       where Record3.ShippingMethodId == shippingMethodId
-                       where Record3.SubTotalFrom == null && Record3.Subtotalto == null
-                       where weight >= Record3.From && weight <= Record3.HigherLimit
-
-                       select new TempRecord
-                       {
-                           // Each result row pairs the zone with its rate, joined on ZoneId, and
-                           // the rate's range, joined on WeightRangeId; the range must belong to
-                           // the shipping method, have both subtotal bounds null and hold the
-                           // weight with both bounds inclusive, so with bands 0–2 and 2–5 a weight
-                           // of 2 fits both, and the ordering, by zone DisplayOrder only, decides
-                           // between zones but not between bands of one zone.
-                           Zone = Record,
-                           WeightRange = Record3,
-                           Rate = Record2
-                       }).FirstOrDefault();
-
-            DataSettingsManager.BulkCopyManager = imlicitBulkSettings;
+                               select new TempRecord
+                               {
+                                   // Each result row pairs the zone with its rate, joined on ZoneId, and
+                                   // the rate's range, joined on WeightRangeId; the range must belong to
+                                   // the shipping method, have both subtotal bounds null and hold the
+                                   // weight with both bounds inclusive, so with bands 0–2 and 2–5 a weight
+                                   // of 2 fits both, and the ordering, by zone DisplayOrder only, decides
+                                   // between zones but not between bands of one zone.
+                                   Zone = Record,
+                                   WeightRange = Record3,
+                                   Rate = Record2
+                               }).FirstOrDefault();
+                }
+                finally
+                {
+                    DataSettingsManager.BulkCopyManager = imlicitBulkSettings;
+                }
+            }
 
             // Joins and filters run before FirstOrDefault, so a zone early in display order with
             // no rate for this weight is passed over for the next zone that has one; with no match
