@@ -1,9 +1,7 @@
 /*
  * Constructor and injected services of the admin controller, kept in their own part of the partial
  * class. Services arrive through constructor injection and are held in read-only fields for the
- * actions in the other parts. The plugin service comes in through two parameters and is kept in
- * two fields. Most actions use _ShippingByZoneAndWeightService, while number box preparation and
- * the zone country list use _shippingByZoneAndWeightService.
+ * actions in the other parts.
  */
 using Microsoft.AspNetCore.Mvc;
 using Nop.Core;
@@ -37,7 +35,8 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         private readonly ILocalizationService _localizationService;
         private readonly INotificationService _notificationService;
         /// <summary>
-        /// Used for PrepareNullableTextBoxes and GetZoneCountriesByZoneIdAsync.
+        /// Used for zone, zone country, weight range and rate storage, number box preparation and
+        /// the measure weight in range labels.
         /// </summary>
         private readonly IShippingByZoneAndWeightService _shippingByZoneAndWeightService;
         /// <summary>
@@ -50,11 +49,6 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         /// Loads and saves the plugin's general settings as one object.
         /// </summary>
         private readonly ISettingService _settingService;
-        /// <summary>
-        /// Used for zone, zone country, weight range and rate storage and for the measure weight in
-        /// range labels.
-        /// </summary>
-        private readonly IShippingByZoneAndWeightService _ShippingByZoneAndWeightService;
         private readonly IShippingService _shippingService;
         private readonly IStateProvinceService _stateProvinceService;
 
@@ -76,7 +70,6 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
             IPickupPluginManager pickupPluginManager,
             IPriceFormatter priceFormatter,
             ISettingService settingService,
-            IShippingByZoneAndWeightService ShippingByZoneAndWeightService,
             IShippingService shippingService,
             IStateProvinceService stateProvinceService)
         {
@@ -91,7 +84,6 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
             _pickupPluginManager = pickupPluginManager;
             _priceFormatter = priceFormatter;
             _settingService = settingService;
-            _ShippingByZoneAndWeightService = ShippingByZoneAndWeightService;
             _shippingService = shippingService;
             _stateProvinceService = stateProvinceService;
         }

@@ -79,7 +79,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         public async Task<IActionResult> ShippingMethodList()
         {
             //prepare model
-            var shippingMethodZones = await _ShippingByZoneAndWeightService.GetAllShippingMethodsAsync(null);
+            var shippingMethodZones = await _shippingByZoneAndWeightService.GetAllShippingMethodsAsync(null);
 
             var model = new ShippingMethodSearchModel
             {
@@ -147,7 +147,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         public async Task<IActionResult> ZoneList(int shippingMethodId)
         {
             //prepare model
-            var zones = await _ShippingByZoneAndWeightService.GetZonesAsync(shippingMethodId);
+            var zones = await _shippingByZoneAndWeightService.GetZonesAsync(shippingMethodId);
             var model = zones.Select(zone => new ZoneModel
             {
                 Id = zone.Id,
@@ -236,7 +236,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
                 if (model.FreeShippingOverXEnabled)
                     shippingZone.FreeShippingOverXValue = model.FreeShippingOverXValue;
 
-                await _ShippingByZoneAndWeightService.InsertZoneAsync(shippingZone);
+                await _shippingByZoneAndWeightService.InsertZoneAsync(shippingZone);
 
                 // Result = true marks success. The error branch below also answers with status
                 // 200, returning the posted model and the serialized errors, so the client tells
@@ -260,7 +260,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpGet]
         public async Task<ActionResult> EditZonePopup(int zoneId)
         {
-            var zone = await _ShippingByZoneAndWeightService.GetZoneByIdAsync(zoneId);
+            var zone = await _shippingByZoneAndWeightService.GetZoneByIdAsync(zoneId);
             if (zone == null)
                 return RedirectToAction("List", "ShippingMethod", new { area = AreaNames.Admin });
 
@@ -313,7 +313,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         {
             if (ModelState.IsValid)
             {
-                var shippingZone = await _ShippingByZoneAndWeightService.GetZoneByIdAsync(model.Id);
+                var shippingZone = await _shippingByZoneAndWeightService.GetZoneByIdAsync(model.Id);
                 if (shippingZone != null)
                 {
                     // Weight limits and prices are normalized as in AddZonePopup, so a cleared
@@ -337,7 +337,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
 
                     shippingZone.ExcludeShippableItems = model.ExcludeShippableItems;
 
-                    await _ShippingByZoneAndWeightService.UpdateZoneAsync(shippingZone);
+                    await _shippingByZoneAndWeightService.UpdateZoneAsync(shippingZone);
                 }
 
                 return Ok(new { Result = true });
@@ -369,9 +369,9 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpPost]
         public void DeleteZone(int zoneId)
         {
-            var zone = _ShippingByZoneAndWeightService.GetZoneByIdAsync(zoneId).Result;
+            var zone = _shippingByZoneAndWeightService.GetZoneByIdAsync(zoneId).Result;
             if (zone != null)
-                _ShippingByZoneAndWeightService.DeleteZone(zone);
+                _shippingByZoneAndWeightService.DeleteZone(zone);
         }
 
         /// <summary>
@@ -418,7 +418,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpPost]
         public async Task<JsonResult> AddZoneCountry(int zoneId, int countryId, int stateProvinceId, string zip)
         {
-            await _ShippingByZoneAndWeightService.InsertZoneCountryAsync(new ShippingByZoneAndWeightZoneCountry
+            await _shippingByZoneAndWeightService.InsertZoneCountryAsync(new ShippingByZoneAndWeightZoneCountry
             {
                 ZoneId = zoneId,
                 CountryId = countryId,
@@ -435,9 +435,9 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpPost]
         public async Task DeleteZoneCountry(int zoneCountryId)
         {
-            var zoneCountry = await _ShippingByZoneAndWeightService.GetZoneCountryByIdAsync(zoneCountryId);
+            var zoneCountry = await _shippingByZoneAndWeightService.GetZoneCountryByIdAsync(zoneCountryId);
             if (zoneCountry != null)
-                await _ShippingByZoneAndWeightService.DeleteZoneCountryAsync(zoneCountry);
+                await _shippingByZoneAndWeightService.DeleteZoneCountryAsync(zoneCountry);
         }
 
         /// <summary>
@@ -448,12 +448,12 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         public async Task<ActionResult> WeightRangeList(int shippingMethodId)
         {
             //prepare model
-            var weightRanges = await _ShippingByZoneAndWeightService.GetWeightRangesAsync(shippingMethodId);
+            var weightRanges = await _shippingByZoneAndWeightService.GetWeightRangesAsync(shippingMethodId);
             var model = await weightRanges.SelectAwait(async x => new WeightRangeModel
             {
                 Id = x.Id,
                 HigherLimit = x.HigherLimit,
-                HigherLimitStr = FormatWeightValue(x.HigherLimit, await _ShippingByZoneAndWeightService.GetMeasureWeightByIdAsync())
+                HigherLimitStr = FormatWeightValue(x.HigherLimit, await _shippingByZoneAndWeightService.GetMeasureWeightByIdAsync())
             }).ToListAsync();
 
             return Ok(model);
@@ -465,7 +465,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpPost]
         public async Task AddWeightRange(int shippingMethodId, decimal higherLimit)
         {
-            await _ShippingByZoneAndWeightService.InsertWeightRangeAsync(new ShippingByZoneAndWeightRange
+            await _shippingByZoneAndWeightService.InsertWeightRangeAsync(new ShippingByZoneAndWeightRange
             {
                 ShippingMethodId = shippingMethodId,
                 HigherLimit = higherLimit
@@ -478,9 +478,9 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpPost]
         public async Task DeleteWeightRange(int weightRangeId)
         {
-            var weightRange = await _ShippingByZoneAndWeightService.GetWeightRangeByIdAsync(weightRangeId);
+            var weightRange = await _shippingByZoneAndWeightService.GetWeightRangeByIdAsync(weightRangeId);
             if (weightRange != null)
-                await _ShippingByZoneAndWeightService.DeleteWeightRangeAsync(weightRange);
+                await _shippingByZoneAndWeightService.DeleteWeightRangeAsync(weightRange);
         }
 
         /// <summary>
@@ -500,10 +500,10 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
                 model.DefaultRateValue = currency.CurrencyCode;
 
             //prepare rate zones
-            var zones = await _ShippingByZoneAndWeightService.GetZonesAsync(shippingMethodId);
+            var zones = await _shippingByZoneAndWeightService.GetZonesAsync(shippingMethodId);
 
             //prepare rate weight ranges
-            var weightRanges = await _ShippingByZoneAndWeightService.GetWeightRangesAsync(shippingMethodId);
+            var weightRanges = await _shippingByZoneAndWeightService.GetWeightRangesAsync(shippingMethodId);
             // Keeps only the id and formatted limit of each range; the order of this list sets the
             // column order used below.
             foreach (var weightRange in weightRanges)
@@ -511,7 +511,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
                 model.WeightRanges.Add(new WeightRangeModel
                 {
                     Id = weightRange.Id,
-                    HigherLimitStr = FormatWeightValue(weightRange.HigherLimit, await _ShippingByZoneAndWeightService.GetMeasureWeightByIdAsync())
+                    HigherLimitStr = FormatWeightValue(weightRange.HigherLimit, await _shippingByZoneAndWeightService.GetMeasureWeightByIdAsync())
                 });
             }
 
@@ -545,7 +545,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
                 {
                     // Each zone and range pair is looked up with its own service call, so the grid
                     // makes one call per cell. With no stored rate, a new default rate stands in.
-                    var rates = await _ShippingByZoneAndWeightService.GetRatesAsync(zone.Id, weightRange.Id);
+                    var rates = await _shippingByZoneAndWeightService.GetRatesAsync(zone.Id, weightRange.Id);
                     var rate = rates.FirstOrDefault() ?? new ShippingByZoneAndWeightRate();
                     var formattedAmount = rate.IsRateAmountSet ? rate.RateAmount.ToString(CultureInfo.InvariantCulture) : string.Empty;
                     writer.WriteLine($"<td class=\"grid-breakpoint\">{formattedAmount}</td>");
@@ -566,7 +566,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         [HttpPost]
         public async Task SetRate(int zoneId, int weightRangeId, decimal? rate)
         {
-            await _ShippingByZoneAndWeightService.SetRate(zoneId, weightRangeId, rate);
+            await _shippingByZoneAndWeightService.SetRate(zoneId, weightRangeId, rate);
         }
 
         #endregion
