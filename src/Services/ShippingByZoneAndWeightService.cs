@@ -409,7 +409,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
             TempRecord rate;
             lock (_bulkCopyManagerLock)
             {
-                var imlicitBulkSettings = DataSettingsManager.BulkCopyManager;
+                var previousBulkCopyManager = DataSettingsManager.BulkCopyManager;
                 DataSettingsManager.BulkCopyManager = new StubbedBulkCopyManager();
                 try
                 {
@@ -418,66 +418,66 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
                     // countryId, or one with a CountryId 0 assignment and no assignment for countryId; the
                     // second where clause applies the same pattern to stateProvinceId and StateProvinceId
                     // 0, so an assignment with state 0 covers every state.
-                        rate = (from Record in _shippingByZoneAndWeightZoneRecordRepository.Table
-                               orderby Record.DisplayOrder
-                               where
+                    rate = (from zoneRecord in _shippingByZoneAndWeightZoneRecordRepository.Table
+                           orderby zoneRecord.DisplayOrder
+                           where
 
-                               (Record.Hidden == false || Record.Hidden == null) &&
+                           (zoneRecord.Hidden == false || zoneRecord.Hidden == null) &&
 
-                               (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                              where ZoneCountry.ZoneId == Record.Id
-                                              where ZoneCountry.CountryId == countryId
-                                              select ZoneCountry.ZoneId).FirstOrDefault() ||
+                           (zoneRecord.Id == (from zoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                              where zoneCountry.ZoneId == zoneRecord.Id
+                                              where zoneCountry.CountryId == countryId
+                                              select zoneCountry.ZoneId).FirstOrDefault() ||
 
-                               Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                             where ZoneCountry.ZoneId == Record.Id
-                                             where ZoneCountry.CountryId == 0
-                                             select ZoneCountry.ZoneId).FirstOrDefault() && !(
+                           zoneRecord.Id == (from zoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                             where zoneCountry.ZoneId == zoneRecord.Id
+                                             where zoneCountry.CountryId == 0
+                                             select zoneCountry.ZoneId).FirstOrDefault() && !(
 
-                               from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                where ZoneCountry.ZoneId == Record.Id
-                                where ZoneCountry.CountryId == countryId
-                                select ZoneCountry.ZoneId).Any())
+                           from zoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                            where zoneCountry.ZoneId == zoneRecord.Id
+                            where zoneCountry.CountryId == countryId
+                            select zoneCountry.ZoneId).Any())
 
-                               where (Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                                   where ZoneCountry.ZoneId == Record.Id
-                                                   where ZoneCountry.StateProvinceId == stateProvinceId
-                                                   select ZoneCountry.ZoneId).FirstOrDefault() ||
+                           where (zoneRecord.Id == (from zoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                                   where zoneCountry.ZoneId == zoneRecord.Id
+                                                   where zoneCountry.StateProvinceId == stateProvinceId
+                                                   select zoneCountry.ZoneId).FirstOrDefault() ||
 
-                               Record.Id == (from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                             where ZoneCountry.ZoneId == Record.Id
-                                             where ZoneCountry.StateProvinceId == 0
-                                             select ZoneCountry.ZoneId).FirstOrDefault() && !(
+                           zoneRecord.Id == (from zoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                                             where zoneCountry.ZoneId == zoneRecord.Id
+                                             where zoneCountry.StateProvinceId == 0
+                                             select zoneCountry.ZoneId).FirstOrDefault() && !(
 
-                               from ZoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
-                                where ZoneCountry.ZoneId == Record.Id
-                                where ZoneCountry.StateProvinceId == stateProvinceId
-                                select ZoneCountry.ZoneId).Any())
+                           from zoneCountry in _shippingByZoneAndWeightCountryRecordRepository.Table
+                            where zoneCountry.ZoneId == zoneRecord.Id
+                            where zoneCountry.StateProvinceId == stateProvinceId
+                            select zoneCountry.ZoneId).Any())
 
-                               join Record2 in _shippingByZoneAndWeightRateRecordRepository.Table on Record.Id equals Record2.ZoneId
+                           join rateRecord in _shippingByZoneAndWeightRateRecordRepository.Table on zoneRecord.Id equals rateRecord.ZoneId
 
-                               join Record3 in _shippingByZoneAndWeightRangeRecordRepository.Table on Record2.WeightRangeId equals Record3.Id
+                           join rangeRecord in _shippingByZoneAndWeightRangeRecordRepository.Table on rateRecord.WeightRangeId equals rangeRecord.Id
 
-                               where Record3.ShippingMethodId == shippingMethodId
-                               where Record3.SubTotalFrom == null && Record3.Subtotalto == null
-                               where weight >= Record3.From && weight <= Record3.HigherLimit
+                           where rangeRecord.ShippingMethodId == shippingMethodId
+                           where rangeRecord.SubTotalFrom == null && rangeRecord.Subtotalto == null
+                           where weight >= rangeRecord.From && weight <= rangeRecord.HigherLimit
 
-                               select new TempRecord
-                               {
-                                   // Each result row pairs the zone with its rate, joined on ZoneId, and
-                                   // the rate's range, joined on WeightRangeId; the range must belong to
-                                   // the shipping method, have both subtotal bounds null and hold the
-                                   // weight with both bounds inclusive, so with bands 0–2 and 2–5 a weight
-                                   // of 2 fits both, and the ordering, by zone DisplayOrder only, decides
-                                   // between zones but not between bands of one zone.
-                                   Zone = Record,
-                                   WeightRange = Record3,
-                                   Rate = Record2
-                               }).FirstOrDefault();
+                           select new TempRecord
+                           {
+                               // Each result row pairs the zone with its rate, joined on ZoneId, and
+                               // the rate's range, joined on WeightRangeId; the range must belong to
+                               // the shipping method, have both subtotal bounds null and hold the
+                               // weight with both bounds inclusive, so with bands 0–2 and 2–5 a weight
+                               // of 2 fits both, and the ordering, by zone DisplayOrder only, decides
+                               // between zones but not between bands of one zone.
+                               Zone = zoneRecord,
+                               WeightRange = rangeRecord,
+                               Rate = rateRecord
+                           }).FirstOrDefault();
                 }
                 finally
                 {
-                    DataSettingsManager.BulkCopyManager = imlicitBulkSettings;
+                    DataSettingsManager.BulkCopyManager = previousBulkCopyManager;
                 }
             }
 
