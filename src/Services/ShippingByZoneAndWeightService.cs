@@ -107,9 +107,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         {
             // The shipping method id is passed as LoadSettingAsync's scope argument, so each
             // method reads the values stored under its own id rather than a store's.
-            var settings = await _settingService.LoadSettingAsync<ShippingByZoneAndWeightSettings>(shippingMethodId);
-
-            return settings;
+            return await _settingService.LoadSettingAsync<ShippingByZoneAndWeightSettings>(shippingMethodId);
         }
 
         /// <summary>
@@ -155,11 +153,9 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         {
             // The zones of this shipping method are read, hidden zones included and in table
             // order; sorting by DisplayOrder and skipping hidden zones happen only in GetRate.
-            var zones = await _shippingByZoneAndWeightZoneRecordRepository.Table
+            return await _shippingByZoneAndWeightZoneRecordRepository.Table
                 .Where(record => record.ShippingMethodId == shippingMethodId)
                 .ToListAsync();
-
-            return zones;
         }
 
         /// <summary>
@@ -209,13 +205,10 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         public async Task<ICollection<ShippingByZoneAndWeightZoneCountry>> GetZoneCountriesByZoneIdAsync(int zoneId)
         {
             // ZoneId holds the owning zone's id, so this returns every country and state assignment
-            // of that zone; the Select passes each record through unchanged.
-            var zoneCountries = await _shippingByZoneAndWeightCountryRecordRepository.Table
-                .Select(record => record)
+            // of that zone.
+            return await _shippingByZoneAndWeightCountryRecordRepository.Table
                 .Where(record => record.ZoneId == zoneId)
                 .ToListAsync();
-
-            return zoneCountries;
         }
 
         /// <summary>
@@ -247,7 +240,6 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
             // same filter GetRate applies, so any range listed here is one the checkout lookup can
             // match against.
             var weightRanges = await _shippingByZoneAndWeightRangeRecordRepository.Table
-                .Select(record => record)
                 .Where(record => record.ShippingMethodId == shippingMethodId)
                 .Where(record => record.SubTotalFrom == null && record.Subtotalto == null)
                 .ToListAsync();
@@ -332,13 +324,10 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Services
         {
             // No shipping method filter applies here, so without a weight range the list holds
             // the zone's rates for the ranges of every method.
-            var rates = await _shippingByZoneAndWeightRateRecordRepository.Table
-                .Select(record => record)
+            return await _shippingByZoneAndWeightRateRecordRepository.Table
                 .Where(record => record.ZoneId == zoneId)
                 .Where(record => weightRangeId == null || record.WeightRangeId == weightRangeId)
                 .ToListAsync();
-
-            return rates;
         }
 
         /// <summary>
