@@ -46,7 +46,7 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         {
             // The default text is the value followed by the unit's display name, so 2.5 with a
             // unit named X gives "2.5 X".
-            var normilizedValue = $"{value} {measureWeight.Name}";
+            var formattedValue = $"{value} {measureWeight.Name}";
 
             // Matches on the lowercased system keyword. For the three matched keywords, the value
             // is converted and paired with another keyword constant instead of the unit name; 2
@@ -56,19 +56,19 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
             {
                 //tonne
                 case PluginShippingByZoneAndWeightDefaults.TonneSystemKeyword:
-                    normilizedValue = $"{value * 1000} {PluginShippingByZoneAndWeightDefaults.KgSystemKeyword}";
+                    formattedValue = $"{value * 1000} {PluginShippingByZoneAndWeightDefaults.KgSystemKeyword}";
                     break;
                 //ounce
                 case PluginShippingByZoneAndWeightDefaults.OunceSystemKeyword:
-                    normilizedValue = $"{value / 16} {PluginShippingByZoneAndWeightDefaults.LbSystemKeyword}";
+                    formattedValue = $"{value / 16} {PluginShippingByZoneAndWeightDefaults.LbSystemKeyword}";
                     break;
                 //grams
                 case PluginShippingByZoneAndWeightDefaults.GramsSystemKeyword:
-                    normilizedValue = $"{value * 1000} {PluginShippingByZoneAndWeightDefaults.MgSystemKeyword}";
+                    formattedValue = $"{value * 1000} {PluginShippingByZoneAndWeightDefaults.MgSystemKeyword}";
                     break;
             }
 
-            return normilizedValue;
+            return formattedValue;
         }
 
         /// <summary>

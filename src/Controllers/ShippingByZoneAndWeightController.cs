@@ -79,11 +79,9 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
         public async Task<IActionResult> ShippingMethodList()
         {
             //prepare model
-            var shippingMethodZones = await _shippingByZoneAndWeightService.GetAllShippingMethodsAsync(null);
-
             var model = new ShippingMethodSearchModel
             {
-                AvailableShippingMethods = shippingMethodZones
+                AvailableShippingMethods = await _shippingByZoneAndWeightService.GetAllShippingMethodsAsync(null)
             };
 
             return Ok(model);
@@ -290,8 +288,6 @@ namespace Nop.Plugin.Shipping.ByZoneAndWeight.Controllers
 
             // Copies the stored zone values onto the model, including null for weight limits or a
             // free shipping value that were never set.
-            model.Id = zone.Id;
-            model.ShippingMethodId = zone.ShippingMethodId;
             model.LowerWeightLimit = zone.LowerWeightLimit;
             model.UpperWeightLimit = zone.UpperWeightLimit;
             model.BasePrice = zone.BasePrice;
